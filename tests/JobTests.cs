@@ -90,10 +90,10 @@ public class JobTests {
 
 	[Fact]
 	public void TheGameStateShowsPanelsAndButtonsLoadLevels () {
-		string[][] shows = Shows(Play("collide Body EnemyProjectile; step 1; show; click Reset; step 1; show; trigger Body Goal; step 1; show;" +
+		string[][] shows = Shows(Play("collide Body EnemyProjectile; step 1; show; trigger Body Goal; step 1; show; click Reset; step 1; show;" +
 			"click LoadLevelID 3; click LoadNextLevel; axis Vertical 1; step 5; click Restart; show; click Quit; show"));
-		Assert.Equal(new[] { "0 GAMEOVER", "0 PLAYING", "0 GAMEWON", "4 PLAYING" }, shows.Select(s => s[0]));
-		Assert.Equal(new[] { 1, 0, 2, 0 }, shows.Select(s => Count(s, "Gameover ") + 2 * Count(s, "Gamewon ")));
+		Assert.Equal(new[] { "0 GAMEOVER", "0 GAMEWON", "0 PLAYING", "4 PLAYING" }, shows.Select(s => s[0]));
+		Assert.Equal(new[] { 1, 3, 0, 0 }, shows.Select(s => Count(s, "Gameover ") + 2 * Count(s, "Gamewon ")));
 		Assert.Contains("Player Untagged (0.00, 0.50, 0.00)", shows[3]);
 		Assert.Empty(Shows(Play("hold Escape; step 1; release Escape; step 1; show")));
 	}
