@@ -66,7 +66,7 @@ public class PlayerAudio : MonoBehaviour {
 	public void PlayShieldHitSound()
 	{
 		_as3.PlayOneShot(ShieldHitsS[Random.Range(0, ShieldHitsS.Length)]);
-		_as1.pitch = Random.Range(0.9f, 1.1f);
+		_as3.pitch = Random.Range(0.9f, 1.1f);
 	}
 
 	public void PlayShieldRechargeSound()

@@ -60,7 +60,6 @@ public class PlayerCtrl : MonoBehaviour {
 	public void RegisterHit()
 	{
 		Debug.Log("REGISTER HIT IN PlayerCtlr. Time: " + Time.time);
-		_lastHitTime = Time.time;
 
 		if( ShieldPower > 0 )
 		{
@@ -72,6 +71,7 @@ public class PlayerCtrl : MonoBehaviour {
 			if( AttachedComponents.Count > 0 )
 			{
 				// Losing components also clears all shields, flight and weapon.
+				_lastHitTime = Time.time;
 				ResetShields();
 				DetachComponents();
 				_pm.DisableFlying();
@@ -81,7 +81,7 @@ public class PlayerCtrl : MonoBehaviour {
 			}
 			else
 			{
-				if( Time.time < _lastHitTime + 0.5f )
+				if( Time.time > _lastHitTime + 0.5f )
 				{
 					GameCtrl.GameState = GameCtrl.GameStates.GAMEOVER;
 				}
@@ -122,7 +122,7 @@ public class PlayerCtrl : MonoBehaviour {
 	{
 		foreach( GameObject go in AttachedComponents )
 		{
-			if( go == null ){ return; }
+			if( go == null ){ continue; }
 			go.transform.position = GetNewPos();
 			go.transform.parent = null;
 

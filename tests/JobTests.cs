@@ -90,7 +90,7 @@ public class JobTests {
 
 	[Fact]
 	public void TheGameStateShowsPanelsAndButtonsLoadLevels () {
-		string[][] shows = Shows(Play("collide Body EnemyProjectile; step 1; show; trigger Body Goal; step 1; show; click Reset; step 1; show;" +
+		string[][] shows = Shows(Play("step 30; collide Body EnemyProjectile; step 1; show; trigger Body Goal; step 1; show; click Reset; step 1; show;" +
 			"click LoadLevelID 3; click LoadNextLevel; axis Vertical 1; step 5; click Restart; show; click Quit; show"));
 		Assert.Equal(new[] { "0 GAMEOVER", "0 GAMEWON", "0 PLAYING", "4 PLAYING" }, shows.Select(s => s[0]));
 		Assert.Equal(new[] { 1, 3, 0, 0 }, shows.Select(s => Count(s, "Gameover ") + 2 * Count(s, "Gamewon ")));
@@ -149,12 +149,12 @@ public class JobTests {
 		string output = Play("trigger Body Shield; trigger Body Flight; trigger Body Weapon; step 1; collide Body EnemyProjectile; step 1;" +
 			"get Shield1 MeshRenderer enabled; get Flight Transform parent; show; collide Body EnemyProjectile; step 1;" +
 			"get Player PlayerCtrl ShieldPowerUpCount; get Flight Transform parent; get Flight BoxCollider enabled; get Flight SphereCollider enabled;" +
-			"get Flight MeshRenderer enabled; get Player PlayerMovement _hasFlight; get Gun PlayerWeapon _isActive; show; collide Body EnemyProjectile; step 1; show");
+			"get Flight MeshRenderer enabled; get Player PlayerMovement _hasFlight; get Gun PlayerWeapon _isActive; show; collide Body EnemyProjectile; step 30; show; collide Body EnemyProjectile; step 1; show");
 		Assert.Equal("False,Body,0,None,True,True,True,False,False", Got(output, ""));
 		string[] lines = output.Split('\n');
-		Assert.Equal(new[] { 3, 1, 1 }, new[] { Count(lines, "REGISTER HIT"), Count(lines, "sound ShieldHit"), Count(lines, "sound Hit") });
+		Assert.Equal(new[] { 4, 1, 1 }, new[] { Count(lines, "REGISTER HIT"), Count(lines, "sound ShieldHit"), Count(lines, "sound Hit") });
 		Assert.All(new[] { "Flight", "Weapon", "Shield" }.Select(Find), g => Assert.True(Vector3.Distance(g.transform.position, PlayerMovement.PlayerPos) > 2.3f && g.GetComponent<Rigidbody>().velocity.magnitude > 0f));
-		Assert.Equal(new[] { "0 PLAYING", "0 PLAYING", "0 GAMEOVER" }, Shows(output).Select(s => s[0]));
+		Assert.Equal(new[] { "0 PLAYING", "0 PLAYING", "0 PLAYING", "0 GAMEOVER" }, Shows(output).Select(s => s[0]));
 	}
 
 	[Fact]
@@ -195,7 +195,7 @@ public class JobTests {
 
 	[Fact]
 	public void NothingMovesOutsidePlayingNorSpawnsOutOfRange () {
-		Play("collide Body EnemyProjectile");
+		Play("step 30; collide Body EnemyProjectile");
 		Find("Player").transform.position = new Vector3(0f, 0.5f, 30f);
 		string[][] shows = Shows(More("step 100; show; click Reset; step 1; show"));
 		// At GAMEOVER the camera holds still and the spawner waits, with the player beside it.
