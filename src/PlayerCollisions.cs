@@ -69,15 +69,12 @@ public class PlayerCollisions : MonoBehaviour {
 		{
 			
 			// Disables every collider so the attached pickup cannot fire this trigger again.
-			BoxCollider[] _childBoxColliders = hit.gameObject.GetComponentsInChildren<BoxCollider>();
-			SphereCollider[] _childSphereColliders = hit.gameObject.GetComponentsInChildren<SphereCollider>();
-			
-			foreach( BoxCollider bc in _childBoxColliders )
+			foreach( BoxCollider bc in hit.gameObject.GetComponentsInChildren<BoxCollider>() )
 			{
 				bc.enabled = false;
 			}
 			
-			foreach( SphereCollider sc in _childSphereColliders )
+			foreach( SphereCollider sc in hit.gameObject.GetComponentsInChildren<SphereCollider>() )
 			{
 				sc.enabled = false;
 			}

@@ -126,15 +126,12 @@ public class PlayerCtrl : MonoBehaviour {
 			go.transform.position = GetNewPos();
 			go.transform.parent = null;
 
-			BoxCollider[] _childBoxColliders = go.GetComponentsInChildren<BoxCollider>();
-			SphereCollider[] _childSphereColliders = go.GetComponentsInChildren<SphereCollider>();
-			
-			foreach( BoxCollider bc in _childBoxColliders )
+			foreach( BoxCollider bc in go.GetComponentsInChildren<BoxCollider>() )
 			{
 				bc.enabled = true;
 			}
 			
-			foreach( SphereCollider sc in _childSphereColliders )
+			foreach( SphereCollider sc in go.GetComponentsInChildren<SphereCollider>() )
 			{
 				sc.enabled = true;
 			}
