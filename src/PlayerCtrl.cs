@@ -160,17 +160,17 @@ public class PlayerCtrl : MonoBehaviour {
 	/// </summary>
 	public Vector3 GetNewPos()
 	{
-		float _destroySphereRadius = 3f;
+		float destroySphereRadius = 3f;
 
-		Vector3 retPos = new Vector3(PlayerMovement.PlayerPos.x + Random.Range(_destroySphereRadius, -_destroySphereRadius), PlayerMovement.PlayerPos.y+ 1f, PlayerMovement.PlayerPos.z+ Random.Range(_destroySphereRadius, -_destroySphereRadius));
+		Vector3 retPos = new Vector3(PlayerMovement.PlayerPos.x + Random.Range(destroySphereRadius, -destroySphereRadius), PlayerMovement.PlayerPos.y+ 1f, PlayerMovement.PlayerPos.z+ Random.Range(destroySphereRadius, -destroySphereRadius));
 		
 		for( int i = 0; i < 100; i++ )
 		{			
-			retPos = new Vector3(PlayerMovement.PlayerPos.x + Random.Range(_destroySphereRadius, -_destroySphereRadius), PlayerMovement.PlayerPos.y+ 1f, PlayerMovement.PlayerPos.z+ Random.Range(_destroySphereRadius, -_destroySphereRadius));
+			retPos = new Vector3(PlayerMovement.PlayerPos.x + Random.Range(destroySphereRadius, -destroySphereRadius), PlayerMovement.PlayerPos.y+ 1f, PlayerMovement.PlayerPos.z+ Random.Range(destroySphereRadius, -destroySphereRadius));
 
-			float _dist = Vector3.Distance(retPos, PlayerMovement.PlayerPos);
+			float dist = Vector3.Distance(retPos, PlayerMovement.PlayerPos);
 			
-			if( _dist > 2.3f )
+			if( dist > 2.3f )
 			{
 				return retPos;
 			}
