@@ -36,9 +36,9 @@ public class DestroyableBuilding : MonoBehaviour {
 		// zero or below.
 		if( Hitpoints <= 0 && !isBeingDestroyed )
 		{
-			Vector3 p1 =  new Vector3(this.transform.position.x, 0f, this.transform.position.z);
+			Vector3 particlePos =  new Vector3(this.transform.position.x, 0f, this.transform.position.z);
 
-			GameObject go = Instantiate(DeathParticles, p1, this.transform.rotation) as GameObject;
+			GameObject go = Instantiate(DeathParticles, particlePos, this.transform.rotation) as GameObject;
 
 			_ps = go.GetComponent<ParticleSystem>();
 
@@ -55,12 +55,12 @@ public class DestroyableBuilding : MonoBehaviour {
 			if( isSpawningDecal )
 			{	//do decal
 				// 0.02 lifts the decal just above ground height 0.
-				Vector3 p2 =  new Vector3(this.transform.position.x, 0.02f, this.transform.position.z);
-				GameObject goD = Instantiate(DestroyedDecal, p2, Quaternion.identity) as GameObject;
-				goD.transform.localScale = new Vector3(this.transform.localScale.x,this.transform.localScale.x,this.transform.localScale.x);
-				goD.transform.rotation = this.transform.rotation;
+				Vector3 decalPos =  new Vector3(this.transform.position.x, 0.02f, this.transform.position.z);
+				GameObject decal = Instantiate(DestroyedDecal, decalPos, Quaternion.identity) as GameObject;
+				decal.transform.localScale = new Vector3(this.transform.localScale.x,this.transform.localScale.x,this.transform.localScale.x);
+				decal.transform.rotation = this.transform.rotation;
 				// An x of 90 lays the decal flat; y follows the building's heading.
-				goD.transform.eulerAngles = new Vector3(90, this.transform.eulerAngles.y, this.transform.eulerAngles.z);		
+				decal.transform.eulerAngles = new Vector3(90, this.transform.eulerAngles.y, this.transform.eulerAngles.z);		
 			}
 
 			isBeingDestroyed = true;
