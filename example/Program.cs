@@ -120,7 +120,7 @@ public static class Program {
 		pm.UpgradeText.AddComponent<TextMesh>();
 		PlayerCtrl pc = player.AddComponent<PlayerCtrl>();
 		pc.Shields = new MeshRenderer[3];
-		for( int i = 0; i < 3; i++ )
+		for( int i = 0; i < pc.Shields.Length; i++ )
 		{
 			pc.Shields[i] = Make("Shield" + (i + 1), 0f, 0.5f, 0f, player.transform).AddComponent<MeshRenderer>();
 			pc.Shields[i].enabled = false;
