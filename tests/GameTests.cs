@@ -5,8 +5,8 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// A test a job of shared/JOBS.md, then their rules, each driving the example's level with its commands.
-public class JobTests {
+// A test for each thing the game does, then the rules behind them, each driving the example's level with its commands.
+public class GameTests {
 
 	static StringWriter _output;
 
