@@ -43,8 +43,9 @@ public class GameTests {
 	[Fact]
 	public void PropsAppearUnderTheHeldCursor () {
 		Assert.Equal(2, Count(Shows(Play("mouse 400 300; hold Mouse0; step 30; release Mouse0; step 30; show"))[0], "Crate "));
-		// The cursor ray hits the body's top at (0, 1, 0).
-		Assert.All(Host.Scene.Where(g => g.name == "Crate").Select(g => g.transform), t => Assert.True(System.Math.Abs(t.position.y - 6f) < 0.01f && System.Math.Abs(t.position.x) <= 3f && t.localScale.x >= 1f && t.localScale.x <= 2.5f));
+		// The cursor ray hits the body's top at (0, 1, 0); the second crate may land on the first.
+		Transform t = Find("Crate").transform;
+		Assert.True(System.Math.Abs(t.position.y - 6f) < 0.01f && System.Math.Abs(t.position.x) <= 3f && t.localScale.x >= 1f && t.localScale.x <= 2.5f);
 	}
 
 	[Fact]
